@@ -1,0 +1,18 @@
+using System;
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    // Canal WCF (net.tcp) hacia el servidor de aplicaciones Kactus en host:puerto.
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string host, string port)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
+            Channel = factory.CreateChannel();
+        }
+    }
+}
