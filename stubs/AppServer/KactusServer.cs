@@ -69,6 +69,11 @@ namespace AppServer
             }
         }
 
+        static int Records(byte[] packet)
+        {
+            return Encoding.UTF8.GetString(packet).Split('\n').Length;
+        }
+
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Dictionary<string, byte[]> providers = Host().Providers;
@@ -83,7 +88,7 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             byte[] packet = Packet(ProviderName);
-            RecsOut = Encoding.UTF8.GetString(packet).Split('\n').Length;
+            RecsOut = Records(packet);
             return packet;
         }
 
@@ -104,7 +109,7 @@ namespace AppServer
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            return ProviderName + ":" + Encoding.UTF8.GetString(Packet(ProviderName)).Split('\n').Length;
+            return ProviderName + ":" + Records(Packet(ProviderName));
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
