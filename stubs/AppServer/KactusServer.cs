@@ -127,13 +127,14 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Host();
+            string usuario = Convert.ToString(pDataIN[0]);
             pDataOUT = null;
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
+            if (usuario == "")
             {
                 pStError = "Usuario no valido";
                 return 1;
             }
-            user = Convert.ToString(pDataIN[0]);
+            user = usuario;
             pDataOUT = new object[] { user };
             pStError = "";
             return 0;
