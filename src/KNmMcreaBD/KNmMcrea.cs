@@ -285,14 +285,14 @@ namespace KNmMcreaBD
                 //1 = Error; 0 = OK;
                 p_data_out = 0; 
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 //1 = Error; 0 = OK;
                 p_data_out = 0; 
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

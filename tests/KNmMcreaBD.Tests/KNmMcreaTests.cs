@@ -161,6 +161,8 @@ namespace KNmMcreaBD.Tests
             object salida;
             COMException e = Assert.Throws<COMException>(() => kactus.Generic(DBNull.Value, out salida));
             Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            string error;
+            Assert.Equal(1, kactus.ProgramLogin(new object[] { "ana" }, out salida, out error));
         }
     }
 }
