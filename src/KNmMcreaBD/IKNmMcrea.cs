@@ -7,7 +7,7 @@ namespace KNmMcreaBD
    [ComVisible(true)]
     public interface IKNmMcrea
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
         #region "Funciones Basicas"
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

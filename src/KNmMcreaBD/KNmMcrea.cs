@@ -18,13 +18,13 @@ namespace KNmMcreaBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -511,12 +511,12 @@ namespace KNmMcreaBD
 
         #region "Metodos undocumented "
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            com = new ServiceWrapper<IKNmMcreaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmMcreaWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
