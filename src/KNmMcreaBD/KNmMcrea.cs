@@ -418,10 +418,7 @@ namespace KNmMcreaBD
             try
             {
                 object[] pData = (object[]) pDataIN;
-                int resultado = com.GenerarRMT(pData);
-               
-                return resultado; 
-
+                return com.GenerarRMT(pData);
             }
             catch (FaultException e)
             {
